@@ -1,0 +1,7 @@
+namespace MasterDetailPageNavigation.Utilities.Interfaces
+{
+    public interface IMessagingManager
+    {
+        bool SendSms(string cellPhone, string message);
+    }
+}

@@ -1,0 +1,8 @@
+namespace MasterDetailPageNavigation.Pages
+{
+    interface IAppPage
+    {
+        string pageName { get; set; }
+        string pageTitle { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace MasterDetailPageNavigation.Pages
+{
+    interface IPage
+    {
+        void Reload();
+    }
+}

@@ -1,0 +1,8 @@
+namespace MasterDetailPageNavigation.Services
+{
+    public interface IStatusBar
+    {
+        void HideStatusBar();
+        void ShowStatusBar();
+    }
+}

@@ -1,0 +1,50 @@
+using Servicios_Torrorix.Model;
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace Servicios_Torrorix.Services
+{
+    public class BotonServicios
+    {
+        public HttpClient Client { get; set; }
+
+        public string URL { get; set; }
+
+        public BotonServicios()
+        {
+            URL = Config.URL + "api/Botones";
+        }
+
+        public async Task<List<BotonRest>> ObtenerBotonesAlarmaByCuenta(string codigoEmpresa, string cuenta, string usuario)
+        {
+            try
+            {
+
+
+                using (var client = new HttpClient())
+                {
+                    string url = URL + "?codigoEmpresa=" + codigoEmpresa + "&cuenta=" + cuenta + "&usuario=" + usuario;
+                    client.DefaultRequestHeaders.Accept.TryParseAdd("application/json");
+                    HttpResponseMessage response = await client.GetAsync(url);
+                    var data = await response.Content.ReadAsStringAsync();
+                    if (response.IsSuccessStatusCode)
+                    {
+                        List<BotonRest> datos = Newtonsoft.Json.JsonConvert.DeserializeObject<List<BotonRest>>(data);
+                        return datos;
+                    }
+                    else
+                    {
+                        return null;
+                    }
+                }
+
+
+            }catch(Exception e)
+            {
+                return null;
+            }
+        }
+    }
+}
