@@ -2,7 +2,6 @@ using PCLStorage;
 using System;
 using Xamarin.Forms;
 using Newtonsoft.Json;
-using FilteredSportsList.Classes;
 using MasterDetailPageNavigation.Elements;
 using MasterDetailPageNavigation.Classes;
 using Plugin.GoogleAnalytics;

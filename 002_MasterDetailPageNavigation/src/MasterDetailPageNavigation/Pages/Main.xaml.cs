@@ -130,7 +130,7 @@ namespace MasterDetailPageNavigation.Pages
 
 		public async System.Threading.Tasks.Task reloadNews()
 		{
-			await Requests.GetNews();
+			await Requests.GetNews(true);
 
 			myCarousel.ItemsSource = App.highlights;
 			myCarousel.IndicatorsTintColor = Color.Silver;

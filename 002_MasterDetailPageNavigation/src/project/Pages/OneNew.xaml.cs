@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Plugin.GoogleAnalytics;
-using MasterDetailPageNavigation.ViewModelClass;
 
 namespace MasterDetailPageNavigation.Pages
 {

@@ -219,6 +219,11 @@ namespace MasterDetailPageNavigation
             }
         }
 
+        public void HacerLlamada(object sender, EventArgs e)
+        {
+            this.HacerLlamada();
+        }
+
         public async void CargarRegistrosAlarmasDisparadas(object sender, EventArgs e)
         {
             try

@@ -1,0 +1,77 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using MasterDetailPageNavigation.Classes;
+using MasterDetailPageNavigation.Pages;
+using Xamarin.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace MasterDetailPageNavigation.Tests
+{
+    // The league server stand-in on a free port and the platform stand-in set up as the console head does it.
+    public class LeagueAppFixture : IDisposable
+    {
+        readonly Process server;
+
+        public string Url { get; }
+        public string DataFolder { get; } = Directory.CreateTempSubdirectory("league-app").FullName;
+
+        public LeagueAppFixture()
+        {
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            string configuration = dir.Parent.Name;
+            while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "LeagueServer")))
+                dir = dir.Parent;
+            var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
+            info.ArgumentList.Add(Path.Combine(dir.FullName, "stubs", "LeagueServer", "bin", configuration, "net10.0", "LeagueServer.dll"));
+            info.ArgumentList.Add("0");
+            server = Process.Start(info);
+            Url = server.StandardOutput.ReadLine().Split(' ')[^1] + "/";
+            server.StandardOutput.ReadToEndAsync();
+
+            Forms.DataFolder = PCLStorage.FileSystem.LocalStoragePath = DataFolder;
+            Forms.Init();
+            Requests.serverUrl = Url;
+        }
+
+        // Starts the app anew, as the console head does; with no favourite team saved unless one is given.
+        public MainPage StartApp(TeamClass favorite = null)
+        {
+            Forms.Reset();
+            Settings._favorite_team = null;
+            File.Delete(Path.Combine(DataFolder, Settings.DataFilename));
+            if (favorite != null)
+                Settings.favorite_team = favorite;
+            Settings._favorite_team = null;
+            Forms.LoadApplication(() => new App());
+            Assert.True(Forms.WaitUntil(() => Application.Current.MainPage is MainPage));
+            var sw = System.Diagnostics.Stopwatch.StartNew();
+            var ok = Forms.Settle();
+            File.AppendAllText("/tmp/settle.log", $"settle {ok} {sw.ElapsedMilliseconds}\n");
+            return (MainPage)Application.Current.MainPage;
+        }
+
+        public static string Do(string command)
+        {
+            Forms.Command(command);
+            Forms.Settle();
+            return Forms.Screen();
+        }
+
+        public void Dispose()
+        {
+            Forms.Reset();
+            server.Kill(true);
+            server.WaitForExit();
+            Directory.Delete(DataFolder, true);
+        }
+    }
+
+    [CollectionDefinition(Name)]
+    public class LeagueAppCollection : ICollectionFixture<LeagueAppFixture>
+    {
+        public const string Name = "LeagueApp";
+    }
+}
