@@ -29,7 +29,6 @@ namespace MasterDetailPageNavigation.Tests
             info.ArgumentList.Add("0");
             server = Process.Start(info);
             Url = server.StandardOutput.ReadLine().Split(' ')[^1] + "/";
-            server.StandardOutput.ReadToEndAsync();
 
             Forms.DataFolder = PCLStorage.FileSystem.LocalStoragePath = DataFolder;
             Forms.Init();

@@ -50,6 +50,7 @@ namespace Xamarin.Forms
 			lock (queue)
 			{
 				if (loop != null) return;
+				idleWorkers = PoolWorkers(); // a host (a test runner) may keep pool threads busy: that is no work of the app's
 				loop = new Thread(Run) { IsBackground = true, Name = "main" };
 				loop.Start();
 			}
@@ -118,19 +119,23 @@ namespace Xamarin.Forms
 		{
 			var start = Environment.TickCount;
 			var quietSince = Environment.TickCount;
-			var least = int.MaxValue; // pool threads that a test runner keeps busy are no work of the app's
 			while (Environment.TickCount - start < timeoutMs)
 			{
-				ThreadPool.GetMaxThreads(out var max, out _);
-				ThreadPool.GetAvailableThreads(out var available, out _);
-				var working = max - available - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
-				if (working < least) { least = working; quietSince = Environment.TickCount; }
-				var busy = working > least || queue.Count > 0 || running;
+				var busy = PoolWorkers() > idleWorkers || queue.Count > 0 || running;
 				if (busy) quietSince = Environment.TickCount;
 				else if (Environment.TickCount - Math.Max(quietSince, lastActivity) >= quietMs) return true;
 				Thread.Sleep(25);
 			}
 			return false;
+		}
+
+		static int idleWorkers;
+
+		static int PoolWorkers()
+		{
+			ThreadPool.GetMaxThreads(out var max, out _);
+			ThreadPool.GetAvailableThreads(out var available, out _);
+			return max - available - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
 		}
 
 		internal static void AddTimer(TimeSpan interval, Func<bool> callback)
