@@ -36,20 +36,22 @@ namespace MasterDetailPageNavigation.Tests
             Requests.serverUrl = Url;
         }
 
-        // Starts the app anew, as the console head does; with no favourite team saved unless one is given.
-        public MainPage StartApp(TeamClass favorite = null)
+        public string SplashScreen { get; private set; }
+
+        // Starts the app anew, as the console head does; with no favourite team saved unless one is given or the saved one is kept.
+        public MainPage StartApp(TeamClass favorite = null, bool keepSaved = false)
         {
             Forms.Reset();
             Settings._favorite_team = null;
-            File.Delete(Path.Combine(DataFolder, Settings.DataFilename));
+            if (!keepSaved)
+                File.Delete(Path.Combine(DataFolder, Settings.DataFilename));
             if (favorite != null)
                 Settings.favorite_team = favorite;
             Settings._favorite_team = null;
             Forms.LoadApplication(() => new App());
+            SplashScreen = Forms.Screen();
             Assert.True(Forms.WaitUntil(() => Application.Current.MainPage is MainPage));
-            var sw = System.Diagnostics.Stopwatch.StartNew();
-            var ok = Forms.Settle();
-            File.AppendAllText("/tmp/settle.log", $"settle {ok} {sw.ElapsedMilliseconds}\n");
+            Forms.Settle();
             return (MainPage)Application.Current.MainPage;
         }
 
