@@ -39,6 +39,7 @@ namespace Xamarin.Forms
 		static TimeSpan offset;
 		static int lastActivity;
 		static volatile bool running;
+		static bool console;
 
 		public static string DataFolder { get; set; } = Environment.GetEnvironmentVariable("APP_DATA") ?? Path.GetFullPath("appdata");
 		public static List<string> OpenedUris { get; } = new List<string>();
@@ -118,7 +119,7 @@ namespace Xamarin.Forms
 		{
 			var start = Environment.TickCount;
 			var quietSince = Environment.TickCount;
-			var least = int.MaxValue; // pool threads that a test runner keeps busy are no work of the app's
+			var least = console ? 0 : int.MaxValue; // pool threads that a test runner keeps busy are no work of the app's
 			while (Environment.TickCount - start < timeoutMs)
 			{
 				ThreadPool.GetMaxThreads(out var max, out _);
@@ -367,6 +368,7 @@ namespace Xamarin.Forms
 		// The interactive loop of the console head: prints the screen, then runs one command a line until "quit" or the end of input.
 		public static void RunConsole(TextReader input)
 		{
+			console = true;
 			Settle();
 			Console.WriteLine(Screen());
 			string line;
