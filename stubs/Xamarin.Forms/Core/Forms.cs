@@ -326,7 +326,7 @@ namespace Xamarin.Forms
 			{
 				foreach (var row in lv.LogicalChildren)
 				{
-					var texts = Walk(row).Select(x => (x as Label)?.Text).Where(t => !string.IsNullOrWhiteSpace(t)).ToList();
+					var texts = Walk(row).Select(x => x is Image i && i.GestureRecognizers.Count > 0 ? Describe(i) : (x as Label)?.Text).Where(t => !string.IsNullOrWhiteSpace(t)).ToList();
 					if (texts.Count == 0) texts = Walk(row).Select(Describe).Where(t => !string.IsNullOrWhiteSpace(t)).ToList();
 					lines.Add("- " + string.Join(" | ", texts.Select(OneLine)));
 				}
