@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -51,6 +52,7 @@ namespace Xamarin.Forms
 			{
 				if (loop != null) return;
 				idleWorkers = PoolWorkers(); // a host (a test runner) may keep pool threads busy: that is no work of the app's
+				DiagnosticListener.AllListeners.Subscribe(new HttpRequests());
 				loop = new Thread(Run) { IsBackground = true, Name = "main" };
 				loop.Start();
 			}
@@ -121,7 +123,7 @@ namespace Xamarin.Forms
 			var quietSince = Environment.TickCount;
 			while (Environment.TickCount - start < timeoutMs)
 			{
-				var busy = PoolWorkers() > idleWorkers || queue.Count > 0 || running;
+				var busy = PoolWorkers() > idleWorkers || queue.Count > 0 || running || HttpRequests.InFlight > 0;
 				if (busy) quietSince = Environment.TickCount;
 				else if (Environment.TickCount - Math.Max(quietSince, lastActivity) >= quietMs) return true;
 				Thread.Sleep(25);
@@ -130,6 +132,20 @@ namespace Xamarin.Forms
 		}
 
 		static int idleWorkers;
+
+		// The app's HTTP requests still waiting for their answer are work of the app's too.
+		class HttpRequests : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+		{
+			public static int InFlight;
+			public void OnNext(DiagnosticListener listener) { if (listener.Name == "HttpHandlerDiagnosticListener") listener.Subscribe(this); }
+			public void OnNext(KeyValuePair<string, object> e)
+			{
+				if (e.Key == "System.Net.Http.HttpRequestOut.Start") Interlocked.Increment(ref InFlight);
+				else if (e.Key == "System.Net.Http.HttpRequestOut.Stop") Interlocked.Decrement(ref InFlight);
+			}
+			public void OnCompleted() { }
+			public void OnError(Exception error) { }
+		}
 
 		static int PoolWorkers()
 		{
