@@ -93,6 +93,8 @@ namespace MasterDetailPageNavigation.Pages
 		public void Reload() {
             current_round = RoundClass.getCurrentRound();
             if (current_round != null) pager.setCurrentText(current_round.name);
+            if (current_round != null) pager.setLeftVisible(RoundClass.getPrev(current_round) != null);
+            if (current_round != null) pager.setRightVisible(RoundClass.getNext(current_round) != null);
             spinner.IsVisible = true;
             spinner.IsRunning = true;
             reloadStandings(current_round != null ? current_round.id : (int?)null);

@@ -1,0 +1,106 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading.Tasks;
+using MasterDetailPageNavigation.Classes;
+using MasterDetailPageNavigation.Elements;
+using MasterDetailPageNavigation.Pages;
+using Xamarin.Forms;
+using Xunit;
+
+namespace MasterDetailPageNavigation.Tests
+{
+    // League screens that nothing in this program opens, hosted in the running app as their caller would.
+    [Collection(LeagueAppCollection.Name)]
+    public class LeagueScreensTests
+    {
+        readonly LeagueAppFixture app;
+
+        public LeagueScreensTests(LeagueAppFixture app) => this.app = app;
+
+        MainPage Home()
+        {
+            var main = app.StartApp();
+            LeagueAppFixture.Do("tap Ignorer");
+            return main;
+        }
+
+        static string Show<T>(MainPage main, Func<T> create, Action<T> load) where T : View
+        {
+            Forms.Invoke(() =>
+            {
+                var content = create();
+                main.rootNavigationPage.Navigation.PushAsync(new ContentPage { Content = content });
+                load(content);
+            });
+            Forms.Settle();
+            return Forms.Screen();
+        }
+
+        [Fact]
+        public void FinalEight_ProgramThenTicketsAndPartners_PagersSwitchPages_AFinishedGameOpensOneGame()
+        {
+            var main = Home();
+            Forms.Invoke(() => main.rootNavigationPage.Navigation.PushAsync(new FinalEight()));
+            Forms.Settle();
+            var screen = Forms.Screen();
+            Assert.Contains("page 1/2", screen);
+            Assert.Contains("82 - 78", screen);
+
+            screen = LeagueAppFixture.Do("tap BIGLIETTI");
+            Assert.Contains("page 2/2", screen);
+            Assert.Contains("90 € + prevendita", screen);
+            Assert.Contains("Banca Sport", screen);
+            LeagueAppFixture.Do("tap viva.png");
+            Assert.Equal("http://www.vivaticket.it/ita/location/sala-b1/15305", Forms.OpenedUris.Single());
+
+            Assert.Contains("page 1/2", LeagueAppFixture.Do("tap CUMULÉ"));
+            screen = LeagueAppFixture.Do("tap Lyon Lions");
+            Assert.Contains("Final Eight - Quarti di Finale", screen);
+            Assert.IsType<OneGame>(Forms.Invoke(() => main.rootNavigationPage.CurrentPage));
+        }
+
+        [Fact]
+        public void Tickets_ShownInItsTab_ARowOpensItsTicketUrl()
+        {
+            var main = Home();
+            Forms.Invoke(() => main.mainTabPage.selectPage("Tickets"));
+            Forms.Settle();
+            var screen = Forms.Screen();
+            Assert.Contains("== Biglietti ==", screen);
+            Assert.Contains("- Cholet Chênes", screen);
+
+            LeagueAppFixture.Do("tap Monaco Marins");
+            Assert.Equal("http://tickets.league.example/monaco", Forms.OpenedUris.Single());
+        }
+
+        [Fact]
+        public void Players_InAPage_ShowsTheRoundsStandings_PagerPagesThroughRounds()
+        {
+            var main = Home();
+            var screen = Show(main, () => new Players(), players => players.Reload());
+            Assert.Contains("Journée 4", screen);
+            Assert.Contains("- 1 | Lyon Lions | 8 | 4-0", screen);
+
+            screen = LeagueAppFixture.Do("tap Prev");
+            Assert.Contains("Journée 3", screen);
+            Assert.Contains("- 1 | Nantes Navigateurs | 6 | 3-0", screen);
+            Assert.Contains("- 1 | Lyon Lions | 8 | 4-0", LeagueAppFixture.Do("tap Next"));
+        }
+
+        [Fact]
+        public async Task Gallery_InAPage_ShowsTheFirstImageBig_AThumbnailTapShowsItsImageBig()
+        {
+            var main = Home();
+            await Requests.GetImages(1);
+            var screen = Show(main, () => new Gallery(),
+                gallery => gallery.reloadGallery(new ObservableCollection<GalleryClass>(App.gallerys.Values)));
+            Assert.Contains("<http://media.league.example/img/1.jpg>", screen);
+            Assert.Contains("<http://media.league.example/img/2_t.jpg>", screen);
+
+            screen = LeagueAppFixture.Do("tap 2_t.jpg");
+            Assert.Contains("<http://media.league.example/img/2.jpg>", screen);
+            Assert.DoesNotContain("img/1.jpg>", screen);
+        }
+    }
+}
