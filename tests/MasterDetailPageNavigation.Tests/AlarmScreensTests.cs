@@ -16,8 +16,6 @@ namespace MasterDetailPageNavigation.Tests
     [Collection(AlarmServerCollection.Name)]
     public class AlarmScreensTests
     {
-        public AlarmScreensTests(AlarmServerFixture alarm) { }
-
         static async Task Host(Func<Page> page, string empresa = "TRX", string cuenta = "1234", string usuario = "001", string clave = "4321")
         {
             var datos = await new EmpresaServicios().ObtenerDatosEmpresaByCodigo(empresa);
@@ -35,10 +33,24 @@ namespace MasterDetailPageNavigation.Tests
 
         static string Do(string command) => LeagueAppFixture.Do(command);
 
-        // The records tab's rows of that alarm, then back to the buttons.
-        static int Records(string alarma)
+        // The screen once it shows text (the pages load their data from the server).
+        static string Until(string text)
         {
-            int n = Do("tap eventTab.png").Split('\n').Count(l => l.TrimEnd().EndsWith("| " + alarma));
+            Assert.True(Forms.WaitUntil(() => Forms.Screen().Contains(text)), Forms.Screen());
+            return Forms.Screen();
+        }
+
+        // The rows of that alarm in the records tab once it has loaded them (as many as expected, if given), then back to the buttons.
+        static int Records(string alarma, int expected = -1)
+        {
+            Do("tap eventTab.png");
+            int n = -1;
+            Assert.True(Forms.WaitUntil(() =>
+            {
+                var rows = Forms.Screen().Split('\n').Where(l => l.StartsWith("- ")).ToList();
+                n = rows.Count(l => l.TrimEnd().EndsWith("| " + alarma));
+                return rows.Count > 0 && (expected < 0 || n == expected);
+            }), $"{n} records of {alarma}");
             Do("tap alertTab.png");
             return n;
         }
@@ -47,14 +59,13 @@ namespace MasterDetailPageNavigation.Tests
         public async Task AlertTPage_LongPressSendsTheAlertTheRecordsTabLists_SmsAndCallButtons()
         {
             await Host(() => new AlertTPage());
-            var screen = Forms.Screen();
-            Assert.Contains("<torrorix.png>", screen);
-            Assert.Contains("[Incendio]", screen);
+            Until("SmsDesactivate.png");
+            Assert.Contains("<torrorix.png>", Until("[Incendio]"));
             int before = Records("Pánico");
 
             Assert.Contains("!! Éxito: Alerta Enviada", Do("longpress Pánico"));
             Do("OK");
-            Assert.Equal(before + 1, Records("Pánico"));
+            Records("Pánico", before + 1);
 
             var sent = CrossMessaging.Current.SmsMessenger.Sent;
             sent.Clear();
@@ -69,7 +80,7 @@ namespace MasterDetailPageNavigation.Tests
         public async Task AlertTPage_CallButton_SaysTheCompanyHasNoPhone()
         {
             await Host(() => new AlertTPage(), "VGL", "5678", "002", "8765");
-            Assert.Contains("[Emergencia médica]", Forms.Screen());
+            Until("[Emergencia médica]");
             Assert.Contains("!! Atención: La empresa no posee un número de Teléfono cargado.", Do("tap phone.png"));
             Assert.Empty(Forms.OpenedUris);
         }
@@ -78,6 +89,7 @@ namespace MasterDetailPageNavigation.Tests
         public async Task TimerPage_CountsDownThenSendsTheAlert_BackIsRefused()
         {
             await Host(() => new AlertTPage());
+            Until("[Acompañamiento]");
             int before = Records("Acompañamiento");
             Assert.Contains("5 Minutos", Do("longpress Acompañamiento"));
             Do("tap img_2");
@@ -90,13 +102,14 @@ namespace MasterDetailPageNavigation.Tests
             Forms.Settle();
             Assert.Contains("!! Éxito: Alerta Enviada", Forms.Screen());
             Assert.Contains("[Pánico]", Do("OK"));
-            Assert.Equal(before + 1, Records("Acompañamiento"));
+            Records("Acompañamiento", before + 1);
         }
 
         [Fact]
         public async Task TimerPage_LongPressOnDetenerStopsIt_NoAlertIsSent()
         {
             await Host(() => new AlertTPage());
+            Until("[Acompañamiento]");
             int before = Records("Acompañamiento");
             Do("longpress Acompañamiento");
             Do("tap img_10");

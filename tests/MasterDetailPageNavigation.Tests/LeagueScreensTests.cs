@@ -25,15 +25,17 @@ namespace MasterDetailPageNavigation.Tests
             return main;
         }
 
-        static string Show<T>(MainPage main, Func<T> create, Action<T> load) where T : View
+        static void Show<T>(MainPage main, Func<T> create, Action<T> load) where T : View => Forms.Invoke(() =>
         {
-            Forms.Invoke(() =>
-            {
-                var content = create();
-                main.rootNavigationPage.Navigation.PushAsync(new ContentPage { Content = content });
-                load(content);
-            });
-            Forms.Settle();
+            var content = create();
+            main.rootNavigationPage.Navigation.PushAsync(new ContentPage { Content = content });
+            load(content);
+        });
+
+        // The screen once it shows text (the pages load their data from the server).
+        static string Until(string text)
+        {
+            Assert.True(Forms.WaitUntil(() => Forms.Screen().Contains(text)), Forms.Screen());
             return Forms.Screen();
         }
 
@@ -42,21 +44,18 @@ namespace MasterDetailPageNavigation.Tests
         {
             var main = Home();
             Forms.Invoke(() => main.rootNavigationPage.Navigation.PushAsync(new FinalEight()));
-            Forms.Settle();
-            var screen = Forms.Screen();
-            Assert.Contains("page 1/2", screen);
-            Assert.Contains("82 - 78", screen);
+            Assert.Contains("page 1/2", Until("82 - 78"));
 
-            screen = LeagueAppFixture.Do("tap BIGLIETTI");
+            LeagueAppFixture.Do("tap BIGLIETTI");
+            var screen = Until("Banca Sport");
             Assert.Contains("page 2/2", screen);
             Assert.Contains("90 € + prevendita", screen);
-            Assert.Contains("Banca Sport", screen);
             LeagueAppFixture.Do("tap viva.png");
             Assert.Equal("http://www.vivaticket.it/ita/location/sala-b1/15305", Forms.OpenedUris.Single());
 
             Assert.Contains("page 1/2", LeagueAppFixture.Do("tap CUMULÉ"));
-            screen = LeagueAppFixture.Do("tap Lyon Lions");
-            Assert.Contains("Final Eight - Quarti di Finale", screen);
+            LeagueAppFixture.Do("tap Lyon Lions");
+            Until("Final Eight - Quarti di Finale");
             Assert.IsType<OneGame>(Forms.Invoke(() => main.rootNavigationPage.CurrentPage));
         }
 
@@ -78,14 +77,13 @@ namespace MasterDetailPageNavigation.Tests
         public void Players_InAPage_ShowsTheRoundsStandings_PagerPagesThroughRounds()
         {
             var main = Home();
-            var screen = Show(main, () => new Players(), players => players.Reload());
-            Assert.Contains("Journée 4", screen);
-            Assert.Contains("- 1 | Lyon Lions | 8 | 4-0", screen);
+            Show(main, () => new Players(), players => players.Reload());
+            Assert.Contains("Journée 4", Until("- 1 | Lyon Lions | 8 | 4-0"));
 
-            screen = LeagueAppFixture.Do("tap Prev");
-            Assert.Contains("Journée 3", screen);
-            Assert.Contains("- 1 | Nantes Navigateurs | 6 | 3-0", screen);
-            Assert.Contains("- 1 | Lyon Lions | 8 | 4-0", LeagueAppFixture.Do("tap Next"));
+            LeagueAppFixture.Do("tap Prev");
+            Assert.Contains("Journée 3", Until("- 1 | Nantes Navigateurs | 6 | 3-0"));
+            LeagueAppFixture.Do("tap Next");
+            Assert.Contains("Journée 4", Until("- 1 | Lyon Lions | 8 | 4-0"));
         }
 
         [Fact]
@@ -93,8 +91,8 @@ namespace MasterDetailPageNavigation.Tests
         {
             var main = Home();
             await Requests.GetImages(1);
-            var screen = Show(main, () => new Gallery(),
-                gallery => gallery.reloadGallery(new ObservableCollection<GalleryClass>(App.gallerys.Values)));
+            Show(main, () => new Gallery(), gallery => gallery.reloadGallery(new ObservableCollection<GalleryClass>(App.gallerys.Values)));
+            var screen = Forms.Screen();
             Assert.Contains("<http://media.league.example/img/1.jpg>", screen);
             Assert.Contains("<http://media.league.example/img/2_t.jpg>", screen);
 
