@@ -51,6 +51,7 @@ namespace Xamarin.Forms
 			lock (queue)
 			{
 				if (loop != null) return;
+				ThreadPool.SetMinThreads(32, 32); // work the app queues starts at once, as on a phone, even where a test runner holds pool threads
 				idleWorkers = PoolWorkers(); // a host (a test runner) may keep pool threads busy: that is no work of the app's
 				DiagnosticListener.AllListeners.Subscribe(new HttpRequests());
 				loop = new Thread(Run) { IsBackground = true, Name = "main" };
