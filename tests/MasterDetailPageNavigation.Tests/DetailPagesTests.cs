@@ -15,11 +15,7 @@ namespace MasterDetailPageNavigation.Tests
 
         public DetailPagesTests(LeagueAppFixture app) => this.app = app;
 
-        void Home()
-        {
-            main = app.StartApp();
-            LeagueAppFixture.Do("tap Ignorer");
-        }
+        void Home() => main = app.Home();
 
         T Shown<T>() where T : Page => Assert.IsType<T>(main.rootNavigationPage.CurrentPage);
 

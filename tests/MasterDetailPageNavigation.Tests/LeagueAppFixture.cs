@@ -54,6 +54,14 @@ namespace MasterDetailPageNavigation.Tests
             return (MainPage)Application.Current.MainPage;
         }
 
+        // Starts the app and skips the choice of a favourite team: the home.
+        public MainPage Home()
+        {
+            var main = StartApp();
+            Do("tap Ignorer");
+            return main;
+        }
+
         public static string Do(string command)
         {
             Forms.Command(command);

@@ -18,13 +18,6 @@ namespace MasterDetailPageNavigation.Tests
 
         public LeagueScreensTests(LeagueAppFixture app) => this.app = app;
 
-        MainPage Home()
-        {
-            var main = app.StartApp();
-            LeagueAppFixture.Do("tap Ignorer");
-            return main;
-        }
-
         static void Show<T>(MainPage main, Func<T> create, Action<T> load) where T : View => Forms.Invoke(() =>
         {
             var content = create();
@@ -42,7 +35,7 @@ namespace MasterDetailPageNavigation.Tests
         [Fact]
         public void FinalEight_ProgramThenTicketsAndPartners_PagersSwitchPages_AFinishedGameOpensOneGame()
         {
-            var main = Home();
+            var main = app.Home();
             Forms.Invoke(() => main.rootNavigationPage.Navigation.PushAsync(new FinalEight()));
             Assert.Contains("page 1/2", Until("82 - 78"));
 
@@ -62,7 +55,7 @@ namespace MasterDetailPageNavigation.Tests
         [Fact]
         public void Tickets_ShownInItsTab_ARowOpensItsTicketUrl()
         {
-            var main = Home();
+            var main = app.Home();
             Forms.Invoke(() => main.mainTabPage.selectPage("Tickets"));
             Forms.Settle();
             var screen = Forms.Screen();
@@ -76,7 +69,7 @@ namespace MasterDetailPageNavigation.Tests
         [Fact]
         public void Players_InAPage_ShowsTheRoundsStandings_PagerPagesThroughRounds()
         {
-            var main = Home();
+            var main = app.Home();
             Show(main, () => new Players(), players => players.Reload());
             Assert.Contains("Journée 4", Until("- 1 | Lyon Lions | 8 | 4-0"));
 
@@ -89,7 +82,7 @@ namespace MasterDetailPageNavigation.Tests
         [Fact]
         public async Task Gallery_InAPage_ShowsTheFirstImageBig_AThumbnailTapShowsItsImageBig()
         {
-            var main = Home();
+            var main = app.Home();
             await Requests.GetImages(1);
             Show(main, () => new Gallery(), gallery => gallery.reloadGallery(new ObservableCollection<GalleryClass>(App.gallerys.Values)));
             var screen = Forms.Screen();

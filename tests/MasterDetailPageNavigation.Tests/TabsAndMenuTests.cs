@@ -13,13 +13,6 @@ namespace MasterDetailPageNavigation.Tests
 
         public TabsAndMenuTests(LeagueAppFixture app) => this.app = app;
 
-        MainPage Home()
-        {
-            var main = app.StartApp();
-            LeagueAppFixture.Do("tap Ignorer");
-            return main;
-        }
-
         // Runs a command and waits until the screen shows the expected text.
         internal static string Show(string command, string expected)
         {
@@ -33,7 +26,7 @@ namespace MasterDetailPageNavigation.Tests
         [Fact]
         public void TabButtonsAndMenuItems_ShowTheirTabsPagesAndLinks()
         {
-            var main = Home();
+            var main = app.Home();
             var screen = LeagueAppFixture.Do("tap Actus");
             Assert.StartsWith("== Actus ==", screen);
             Assert.Contains("<news1.png>", screen);
@@ -61,7 +54,7 @@ namespace MasterDetailPageNavigation.Tests
         [Fact]
         public void NewsTab_LoadsTheNextPageAtTheListEnd_PagesMonths_OpensANews()
         {
-            var main = Home();
+            var main = app.Home();
             var screen = Show("tap Actus", "Paris recrute un meneur");
             Assert.Contains(DateTime.Now.ToString("MMMM yyyy").ToUpper(), screen);
             Assert.Equal(6, Rows(screen));
@@ -77,7 +70,7 @@ namespace MasterDetailPageNavigation.Tests
         [Fact]
         public void OneNews_ShowsTheNews_ShareOpensTheNewsShareUrls()
         {
-            Home();
+            app.Home();
             Show("tap Actus", "Retour sur la journée");
             var screen = Show("tap Retour sur la journée", "moments forts de la dernière journée");
             Assert.StartsWith("< == Retour sur la journée ==", screen);
@@ -97,7 +90,7 @@ namespace MasterDetailPageNavigation.Tests
         [Fact]
         public void Share_FromAPageThatIsNoNews_OpensThePlainShareUrls()
         {
-            var main = Home();
+            var main = app.Home();
             Forms.Invoke(() => main.mainTabPage.changeToolbarRightItemIcon(5));
             LeagueAppFixture.Do("tap share.png");
             LeagueAppFixture.Do("Twitter");
@@ -109,7 +102,7 @@ namespace MasterDetailPageNavigation.Tests
         [Fact]
         public void TopTabs_RoundPager_LogoOpensTheTeam_NameOpensThePlayer()
         {
-            var main = Home();
+            var main = app.Home();
             LeagueAppFixture.Do("tap Plus");
             var screen = Show("tap Top journée", "- Hugo Martin | 28");
             Assert.Contains("Journée 4", screen);
@@ -129,7 +122,7 @@ namespace MasterDetailPageNavigation.Tests
         [Fact]
         public void Videos_ListsTheVideos_APictureOpensThatVideo()
         {
-            var main = Home();
+            var main = app.Home();
             LeagueAppFixture.Do("tap Plus");
             var screen = Show("tap Video", "- Top 5 de la Pro B");
             Assert.Contains("- Résumé : Monaco - Paris | <http://media.league.example/videos/502.jpg>", screen);

@@ -52,7 +52,6 @@ namespace Xamarin.Forms
 			{
 				if (loop != null) return;
 				ThreadPool.SetMinThreads(32, 32); // work the app queues starts at once, as on a phone, even where a test runner holds pool threads
-				idleWorkers = PoolWorkers(); // a host (a test runner) may keep pool threads busy: that is no work of the app's
 				DiagnosticListener.AllListeners.Subscribe(new HttpRequests());
 				loop = new Thread(Run) { IsBackground = true, Name = "main" };
 				loop.Start();
@@ -122,9 +121,12 @@ namespace Xamarin.Forms
 		{
 			var start = Environment.TickCount;
 			var quietSince = Environment.TickCount;
+			var least = console ? 0 : int.MaxValue; // pool threads that a test runner keeps busy are no work of the app's
 			while (Environment.TickCount - start < timeoutMs)
 			{
-				var busy = PoolWorkers() > idleWorkers || queue.Count > 0 || running || HttpRequests.InFlight > 0;
+				var working = PoolWorkers();
+				if (working < least) { least = working; quietSince = Environment.TickCount; }
+				var busy = working > least || queue.Count > 0 || running || HttpRequests.InFlight > 0;
 				if (busy) quietSince = Environment.TickCount;
 				else if (Environment.TickCount - Math.Max(quietSince, lastActivity) >= quietMs) return true;
 				Thread.Sleep(25);
@@ -132,7 +134,7 @@ namespace Xamarin.Forms
 			return false;
 		}
 
-		static int idleWorkers;
+		static bool console;
 
 		// The app's HTTP requests still waiting for their answer are work of the app's too.
 		class HttpRequests : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
@@ -389,6 +391,7 @@ namespace Xamarin.Forms
 		// The interactive loop of the console head: prints the screen, then runs one command a line until "quit" or the end of input.
 		public static void RunConsole(TextReader input)
 		{
+			console = true;
 			Settle();
 			Console.WriteLine(Screen());
 			string line;
