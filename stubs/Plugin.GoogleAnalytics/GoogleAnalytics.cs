@@ -31,11 +31,8 @@ namespace Plugin.GoogleAnalytics
 
         public Config Config { get; } = new Config();
         public Tracker Tracker { get; } = new Tracker();
-        public bool Initialized { get; private set; }
-
         public void InitTracker()
         {
-            Initialized = true;
         }
     }
 }

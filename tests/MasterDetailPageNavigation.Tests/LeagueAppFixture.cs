@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using MasterDetailPageNavigation.Classes;
 using MasterDetailPageNavigation.Pages;
 using Xamarin.Forms;
 using Xunit;
@@ -37,16 +36,13 @@ namespace MasterDetailPageNavigation.Tests
 
         public string SplashScreen { get; private set; }
 
-        // Starts the app anew, as the console head does; with no favourite team saved unless one is given or the saved one is kept.
-        public MainPage StartApp(TeamClass favorite = null, bool keepSaved = false)
+        // Starts the app anew, as the console head does; with no favourite team saved unless the saved one is kept.
+        public MainPage StartApp(bool keepSaved = false)
         {
             Forms.Reset();
             Settings._favorite_team = null;
             if (!keepSaved)
                 File.Delete(Path.Combine(DataFolder, Settings.DataFilename));
-            if (favorite != null)
-                Settings.favorite_team = favorite;
-            Settings._favorite_team = null;
             Forms.LoadApplication(() => new App());
             SplashScreen = Forms.Screen();
             Assert.True(Forms.WaitUntil(() => Application.Current.MainPage is MainPage));
