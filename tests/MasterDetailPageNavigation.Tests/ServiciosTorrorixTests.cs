@@ -22,6 +22,7 @@ namespace MasterDetailPageNavigation.Tests
             Assert.Equal("Torrorix Seguridad", (await cuentas.validarCuenta("TRX", "1234", "001", "4321")).Empresa);
             Assert.Null(await cuentas.validarCuenta("TRX", "1234", "001", "0000"));
             Assert.Null(await cuentas.validarCuenta("VGL", "1234", "001", "4321"));
+            Assert.Equal("Vigilar SRL", (await cuentas.validarCuenta("VGL", "5678", "002", "87&65")).Empresa);
         }
 
         [Fact]

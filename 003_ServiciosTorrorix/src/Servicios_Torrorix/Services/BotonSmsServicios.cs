@@ -24,7 +24,7 @@ namespace Servicios_Torrorix.Services
             {
                 using (var client = new HttpClient())
                 {
-                    string url = URL + "?codigoEmpresa=" + codigoEmpresa +"&cuenta=" + cuenta + "&usuario=" +usuario;
+                    string url = URL + "?codigoEmpresa=" + Uri.EscapeDataString(codigoEmpresa) +"&cuenta=" + Uri.EscapeDataString(cuenta) + "&usuario=" +Uri.EscapeDataString(usuario);
                     client.DefaultRequestHeaders.Accept.TryParseAdd("application/json");
                     HttpResponseMessage response = await client.GetAsync(url);
                     var data = await response.Content.ReadAsStringAsync();

@@ -28,7 +28,7 @@ namespace Servicios_Torrorix.Services
                 using (var client = new HttpClient())
                 {
                     Log = "Voy a loguear con los siguientes datos: " + codigoEmpresa + "," + cuenta + ",usuariocontraseña";
-                    string url = URL + "?codigoEmpresa=" + codigoEmpresa +"&cuenta=" + cuenta + "&usuario=" + usuario+"&contraseña="+contraseña;
+                    string url = URL + "?codigoEmpresa=" + Uri.EscapeDataString(codigoEmpresa) +"&cuenta=" + Uri.EscapeDataString(cuenta) + "&usuario=" + Uri.EscapeDataString(usuario)+"&contraseña="+Uri.EscapeDataString(contraseña);
                     Log = Log + ".La url es: " + URL + "?codigoEmpresa=" + codigoEmpresa + "&cuenta=" + cuenta + "&usuario=" + usuario + "&contraseña=****" + ". Voy a intentar obtener los datos";
                     client.DefaultRequestHeaders.Accept.TryParseAdd("application/json");
                     HttpResponseMessage response = await client.GetAsync(url);
@@ -70,7 +70,7 @@ namespace Servicios_Torrorix.Services
             {
                 using (var client = new HttpClient())
                 {
-                    string url = URL + "?codigoEmpresa=" + codigoEmpresa + "&cuenta=" + cuenta + "&usuario=" + usuario;
+                    string url = URL + "?codigoEmpresa=" + Uri.EscapeDataString(codigoEmpresa) + "&cuenta=" + Uri.EscapeDataString(cuenta) + "&usuario=" + Uri.EscapeDataString(usuario);
                     client.DefaultRequestHeaders.Accept.TryParseAdd("application/json");
                     HttpResponseMessage response = await client.GetAsync(url);
                     var data = await response.Content.ReadAsStringAsync();

@@ -22,7 +22,7 @@ namespace Servicios_Torrorix.Services
             {
                 using (var client = new HttpClient())
                 {
-                    string url = URL + "?codigo=" + codigo;
+                    string url = URL + "?codigo=" + Uri.EscapeDataString(codigo);
                     client.DefaultRequestHeaders.Accept.TryParseAdd("application/json");
                     HttpResponseMessage response = await client.GetAsync(url);
                     var data = await response.Content.ReadAsStringAsync();
