@@ -74,6 +74,11 @@ namespace MasterDetailPageNavigation.Tests
 
             Do("tap phone.png");
             Assert.Equal("tel:3514223344", Forms.OpenedUris.Single());
+
+            // No receiver at the port (the web server's): the alert is not sent, and enviarAlerta says so.
+            var web = new Uri(Servicios_Torrorix.Config.URL);
+            var conector = new ConectorServer { Server = web.Host, Port = web.Port, Cuenta = "1234", Usuario = "001", Clave = "4321", Evento = "120" };
+            Assert.ThrowsAny<Exception>(conector.enviarAlerta);
         }
 
         [Fact]
@@ -113,10 +118,13 @@ namespace MasterDetailPageNavigation.Tests
             int before = Records("Acompañamiento");
             Do("longpress Acompañamiento");
             Do("tap img_10");
+            var timer = Forms.Invoke(() => StartupTests.Tree(((NavigationPage)Application.Current.MainPage).CurrentPage).OfType<Label>().Single(l => l.Text.Contains(':')));
             Assert.Contains("[Pánico]", Do("longpress DETENER"));
+            string stopped = timer.Text;
             Forms.AdvanceClock(TimeSpan.FromMinutes(11));
             Forms.Settle();
             Assert.Null(Forms.PendingAlert);
+            Assert.Equal(stopped, Forms.Invoke(() => timer.Text));
             Assert.Equal(before, Records("Acompañamiento"));
         }
 

@@ -43,6 +43,8 @@ namespace MasterDetailPageNavigation.Tests
             var screen = Until("Banca Sport");
             Assert.Contains("page 2/2", screen);
             Assert.Contains("90 € + prevendita", screen);
+            var partner = Forms.Invoke(() => StartupTests.Tree(main.rootNavigationPage.CurrentPage).OfType<Label>().First(l => l.Text == "Banca Sport"));
+            Assert.IsType<Frame>(partner.Parent.Parent.Parent);
             LeagueAppFixture.Do("tap viva.png");
             Assert.Equal("http://www.vivaticket.it/ita/location/sala-b1/15305", Forms.OpenedUris.Single());
 

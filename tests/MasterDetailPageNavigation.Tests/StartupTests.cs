@@ -19,7 +19,7 @@ namespace MasterDetailPageNavigation.Tests
 
         public StartupTests(LeagueAppFixture app) => this.app = app;
 
-        static IEnumerable<Element> Tree(Element e) => e.LogicalChildren.SelectMany(Tree).Prepend(e);
+        internal static IEnumerable<Element> Tree(Element e) => e.LogicalChildren.SelectMany(Tree).Prepend(e);
 
         [Fact]
         public void Start_ShowsTheSplashLoadsTheLeagueAndAsksForAFavouriteTeam_IgnorerGoesHome()

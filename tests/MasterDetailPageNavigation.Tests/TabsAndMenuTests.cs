@@ -70,11 +70,16 @@ namespace MasterDetailPageNavigation.Tests
         [Fact]
         public void OneNews_ShowsTheNews_ShareOpensTheNewsShareUrls()
         {
-            app.Home();
+            var main = app.Home();
             Show("tap Actus", "Retour sur la journée");
             var screen = Show("tap Retour sur la journée", "moments forts de la dernière journée");
             Assert.StartsWith("< == Retour sur la journée ==", screen);
             Assert.Contains(new DateTime(DateTime.Now.Year, DateTime.Now.Month, 3).ToString("dd/MM/yyyy"), screen);
+
+            // A page pushed over the news (the menu swiped open, then Video), then back: the news is still there.
+            Forms.Invoke(() => main.IsPresented = true);
+            LeagueAppFixture.Do("tap Video");
+            Assert.Equal(screen, LeagueAppFixture.Do("back"));
 
             LeagueAppFixture.Do("tap share.png");
             Assert.Equal(new[] { "Twitter", "Facebook", "Cancel" }, Forms.PendingAlert.Buttons.ToArray());

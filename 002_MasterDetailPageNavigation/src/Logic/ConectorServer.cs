@@ -20,11 +20,12 @@ namespace MasterDetailPageNavigation.Logic
             try
             {
                 string message = generarMensaje();
-                EnviarMensaje(message);
+                if (EnviarMensaje(message) == null)
+                    throw new Exception(Error);
             }
             catch (Exception)
             {
-
+                throw;
             }
         }
 
@@ -51,6 +52,7 @@ namespace MasterDetailPageNavigation.Logic
             UdpClient udpClient = new UdpClient(Port);
             try
             {
+                udpClient.Client.ReceiveTimeout = 10000;
                 udpClient.Connect(Server, Port);
                 Byte[] sendBytes = Encoding.ASCII.GetBytes(mensaje);
 
@@ -69,6 +71,8 @@ namespace MasterDetailPageNavigation.Logic
             catch (Exception e)
             {
                 Console.WriteLine(e.ToString());
+                Error = e.Message;
+                udpClient.Close();
                 return null;
             }
         }
@@ -84,10 +88,9 @@ namespace MasterDetailPageNavigation.Logic
                     this.Port = Convert.ToInt32(result.Puerto);
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
-                throw;
+                Error = e.Message;
             }
         }
     }

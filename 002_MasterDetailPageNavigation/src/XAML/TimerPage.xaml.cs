@@ -42,6 +42,7 @@ namespace MasterDetailPageNavigation.XAML
 
                 Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                 {
+                    if (_timerActivo != 0) return false;
                     if (temporizador.Hour == 0 && temporizador.Minute == 0 && temporizador.Second == 0 && _timerActivo == 0)
                     {
                         EnviarAlerta();

@@ -160,7 +160,7 @@ namespace MasterDetailPageNavigation.Pages
                     Label p_type = new Label { HorizontalOptions = LayoutOptions.FillAndExpand, HorizontalTextAlignment = TextAlignment.Center, FontFamily = "TitilliumWeb-Regular", FontSize = 14, TextColor = MyColors.black, Text = "[" + c["partner_Type"].ToString() + "]" };
                     stac.Children.Add(p_type);
                     
-                    partner_list.Children.Add(stac);
+                    partner_list.Children.Add(frame);
 
                     i++;
                 }

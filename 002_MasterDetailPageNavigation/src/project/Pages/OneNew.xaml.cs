@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 
@@ -91,6 +92,7 @@ namespace MasterDetailPageNavigation.Pages
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
+            if (Navigation.NavigationStack.Contains(this)) return;
             if (ToolbarItems != null)
                 ToolbarItems.Clear();
             if (contentView != null)
