@@ -12,10 +12,10 @@ namespace MasterDetailPageNavigation
         public AjustesPage()
         {
             InitializeComponent();
-            cargarConfiguracionesAsync();
+            cargarConfiguraciones();
         }
 
-        public void cargarConfiguracionesAsync()
+        public void cargarConfiguraciones()
         {
             try
             {

@@ -44,25 +44,23 @@ namespace MasterDetailPageNavigation
 			if (tabsGrid == null)
 				return;
 
-			View view1 = (from a in tabsGrid.Children where ((IAppPage)a).pageName == page_name select a).FirstOrDefault();
+			View view = (from a in tabsGrid.Children where ((IAppPage)a).pageName == page_name select a).FirstOrDefault();
 
-            currentPage = view1;
-			this.Title = ((IAppPage)view1).pageTitle;
-
-			int index1 = tabsGrid.Children.IndexOf(view1);
+            currentPage = view;
+			this.Title = ((IAppPage)view).pageTitle;
 
 			toolbarState = 0;
 		}
 
 		public void selectPage(string page_name)
 		{
-			View view1 = (from a in tabsGrid.Children where ((IAppPage)a).pageName == page_name select a).FirstOrDefault();
+			View view = (from a in tabsGrid.Children where ((IAppPage)a).pageName == page_name select a).FirstOrDefault();
 
-			this.Title = ((IAppPage)view1).pageTitle;
+			this.Title = ((IAppPage)view).pageTitle;
 
-			int index1 = tabsGrid.Children.IndexOf(view1);
+			int index = tabsGrid.Children.IndexOf(view);
 
-			TabPages.SelectedTabIndex = index1;
+			TabPages.SelectedTabIndex = index;
 
 		}
 

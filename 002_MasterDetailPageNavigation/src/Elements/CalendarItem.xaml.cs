@@ -48,10 +48,10 @@ namespace MasterDetailPageNavigation.Elements
             }
             else if(gameclass!=null && gameclass.gamestate==3)
             {
-                var cconn = Application.Current.MainPage as MainPage;
-                if (cconn != null)
+                var mp = Application.Current.MainPage as MainPage;
+                if (mp != null)
                 {
-                    cconn.rootNavigationPage.Navigation.PushAsync(new OneGame(gameclass.id));
+                    mp.rootNavigationPage.Navigation.PushAsync(new OneGame(gameclass.id));
                 }
             }
         }

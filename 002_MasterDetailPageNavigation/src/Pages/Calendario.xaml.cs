@@ -55,10 +55,10 @@ namespace MasterDetailPageNavigation.Pages
                 RoundClass prev = RoundClass.getPrev(current_round);
                 if (prev != null)
                     current_round = prev;
-                RoundClass next_round = RoundClass.getPrev(current_round);
-                RoundClass prev_round = RoundClass.getNext(current_round);
-                pager.setRightVisible(prev_round != null);
-                pager.setLeftVisible(next_round != null);
+                RoundClass prev_round = RoundClass.getPrev(current_round);
+                RoundClass next_round = RoundClass.getNext(current_round);
+                pager.setRightVisible(next_round != null);
+                pager.setLeftVisible(prev_round != null);
 
 
                 pager.setCurrentText(current_round.name);
@@ -185,15 +185,15 @@ namespace MasterDetailPageNavigation.Pages
             this.bottomHider.IsVisible = (e.ScrollY < this.rootScoll.ContentSize.Height - this.Height - 20);
         }
 
-        private void po(object sender, EventArgs e)
+        private void OnPagerLeft(object sender, EventArgs e)
         {
             RoundClass prev = RoundClass.getPrev(current_round);
             if (prev != null)
                 current_round = prev;
-            RoundClass next_round = RoundClass.getPrev(current_round);
-            RoundClass prev_round = RoundClass.getNext(current_round);
-            pager.setRightVisible(prev_round != null);
-            pager.setLeftVisible(next_round != null);
+            RoundClass prev_round = RoundClass.getPrev(current_round);
+            RoundClass next_round = RoundClass.getNext(current_round);
+            pager.setRightVisible(next_round != null);
+            pager.setLeftVisible(prev_round != null);
 
 
             pager.setCurrentText(current_round.name);
@@ -206,7 +206,7 @@ namespace MasterDetailPageNavigation.Pages
             this.reloadGames(current_round.id);
         }
 
-        private void pp(object sender, EventArgs e)
+        private void OnPagerRight(object sender, EventArgs e)
        {
             RoundClass next = RoundClass.getNext(current_round);
             if (next != null)

@@ -18,7 +18,7 @@ namespace MasterDetailPageNavigation.Pages
     {
         public static TapGestureRecognizer viva_tap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
 
-        string _threeImage = "http://web.sportleague.example/image/f8.png";
+        string _programImage = "http://web.sportleague.example/image/f8.png";
         List<List<string>> biglietti = new List<List<string>>();
         List<string> bigli_row_title = new List<string>() { "PARTERRE VIP Numerati", "PARTERRE Numerati", "TRIBUNA Non numerati", "CURVA Non numerati" };
         List<string> bigli_title = new List<string>() { "Quarti di Finale", "Semifinale", "Combo Semifinali", "Finale" };
@@ -97,7 +97,7 @@ namespace MasterDetailPageNavigation.Pages
             catch { }
             client.Dispose();
 
-            threeImage.Source = ImageSource.FromUri(new System.Uri(_threeImage));
+            programImage.Source = ImageSource.FromUri(new System.Uri(_programImage));
             programa_list.Children.Clear();
             if (lgc.Count > 0)
             {
@@ -114,15 +114,15 @@ namespace MasterDetailPageNavigation.Pages
             client = new HttpClient();
             try
             {
-                string url3 = Requests.serverUrl + "?" + "f=FinalEightPartners";
+                string url = Requests.serverUrl + "?" + "f=FinalEightPartners";
 
-                var uri3 = new System.Uri(url3);
-                HttpResponseMessage response3 = await client.GetAsync(uri3);
+                var uri = new System.Uri(url);
+                HttpResponseMessage response = await client.GetAsync(uri);
             
-                if (response3.IsSuccessStatusCode)
+                if (response.IsSuccessStatusCode)
                 {
-                    string content3 = await response3.Content.ReadAsStringAsync();
-                    partners = JArray.Parse(content3);
+                    string content = await response.Content.ReadAsStringAsync();
+                    partners = JArray.Parse(content);
                 }
             }
             catch { }

@@ -298,8 +298,8 @@ namespace MasterDetailPageNavigation.Pages
 
 			if (App.selectedLeague != null)
 			{
-				var mamelePage = Application.Current.MainPage as MainPage;
-				if (mamelePage != null) mamelePage.setFrameColor();
+				var mainPage = Application.Current.MainPage as MainPage;
+				if (mainPage != null) mainPage.setFrameColor();
 			}
 
 			if (App.games.Count == 0)

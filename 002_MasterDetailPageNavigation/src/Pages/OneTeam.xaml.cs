@@ -71,11 +71,11 @@ namespace MasterDetailPageNavigation.Pages
             {
                 if (news.key == selectedTeam.key)
                 {
-                    var new0 = new Elements.NewsItem(news);
+                    var newsItem = new Elements.NewsItem(news);
 
-                    new0.GestureRecognizers.Add(App.news_tapp_rec);
+                    newsItem.GestureRecognizers.Add(App.news_tapp_rec);
 
-                    topNews_grid.Children.Add(new0);
+                    topNews_grid.Children.Add(newsItem);
                 }
 
                 if (topNews_grid.Children.Count > 4)
@@ -88,10 +88,10 @@ namespace MasterDetailPageNavigation.Pages
 
             foreach (PlayerClass player in players)
             {
-                PlayerItem p0 = new PlayerItem(player);
-                p0.GestureRecognizers.Add(App.player_tap);
+                PlayerItem playerItem = new PlayerItem(player);
+                playerItem.GestureRecognizers.Add(App.player_tap);
 
-                players_list.Children.Add(p0);
+                players_list.Children.Add(playerItem);
             }
 
             team_logo.Source = selectedTeam.logo;
@@ -166,13 +166,13 @@ namespace MasterDetailPageNavigation.Pages
 
         public void playerClicked(object sender, EventArgs args)
         {
-            var tappedImage = (Application.Current.MainPage as MainPage);
+            var mp = (Application.Current.MainPage as MainPage);
             var sender_player = (sender as Elements.PlayerItem);
             
-            if (tappedImage != null && sender_player != null)
+            if (mp != null && sender_player != null)
             {
                 Page destinationPage = new OnePlayer(sender_player.playerclass.id);
-                tappedImage.rootNavigationPage.PushAsync(destinationPage, true);
+                mp.rootNavigationPage.PushAsync(destinationPage, true);
             }
         }
 

@@ -46,7 +46,7 @@ namespace MasterDetailPageNavigation.Pages
             Plugin.GoogleAnalytics.GoogleAnalytics.Current.Tracker.SendView("Tickets");
         }
 
-        public async Task reloadNews(int? month = null)
+        public async Task reloadTickets(int? month = null)
         {
             ticketList.ItemsSource = ticket;
             spinner.IsRunning = false;
@@ -57,7 +57,7 @@ namespace MasterDetailPageNavigation.Pages
         {
             spinner.IsRunning = true;
             spinner.IsVisible = true;
-            reloadNews();
+            reloadTickets();
         }
 
         protected override void OnRemoved(Xamarin.Forms.View view)
