@@ -96,7 +96,7 @@ namespace MasterDetailPageNavigation
                     BorderRadius = 100,
                     VerticalOptions = LayoutOptions.Center,
                     HorizontalOptions = LayoutOptions.Center,
-                    Image = (FileImageSource)imagen,
+                    Image = imagen,
                     WidthRequest = 65
                 };
 
@@ -105,7 +105,7 @@ namespace MasterDetailPageNavigation
                 Command command = new Command(async () => await EnviarSms(botonSms));
                 LongPressedEffect.SetCommand(boton, command);
 
-                this.GridBotonesSmsAndLlamada.Children.Add(boton, (int)botonSms.Posicion, 0);
+                this.GridBotonesSmsAndLlamada.Children.Add(boton, botonSms.Posicion, 0);
             }
 
             this.IsBusy = false;
@@ -155,7 +155,7 @@ namespace MasterDetailPageNavigation
                     BorderRadius = 80,
                     VerticalOptions = LayoutOptions.Center,
                     HorizontalOptions = LayoutOptions.Center,
-                    Image = (FileImageSource)boton.Icono,
+                    Image = boton.Icono,
                     WidthRequest = 200,
                     HeightRequest = 55
                 };

@@ -26,7 +26,7 @@ namespace MasterDetailPageNavigation
 				
 				var headerIconShortPath = Device.OnPlatform<string> ("", "", "Assets");
 				var headerIconPath = string.Format ("{0}{1}", headerIconShortPath, "icon.png");
-				Icon = (FileImageSource)(headerIconPath);
+				Icon = headerIconPath;
 
 
 				Title = "Home";

@@ -62,7 +62,7 @@ namespace MasterDetailPageNavigation
             };
 
             NavigationPage.SetHasBackButton(this, false); // Hidden back button
-            rootNavigationPage.BarBackgroundColor = Color.FromRgb(43, 41, 80);
+            rootNavigationPage.BarBackgroundColor = MyColors.blue;
             rootNavigationPage.BarTextColor = Color.White;
             mainTabPage.Title = "  Accueil";
         }

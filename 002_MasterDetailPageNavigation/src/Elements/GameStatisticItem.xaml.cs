@@ -56,10 +56,8 @@ namespace MasterDetailPageNavigation.Elements
             data_table.IsVisible = false;
             dataWeb.IsVisible = true;
 
-            var HTML = data;
-
             var htmlSource = new HtmlWebViewSource();
-            htmlSource.Html = HTML;
+            htmlSource.Html = data;
 
             Device.BeginInvokeOnMainThread(() => {
                 dataWeb.Source = htmlSource;

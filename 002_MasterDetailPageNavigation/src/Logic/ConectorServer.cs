@@ -63,10 +63,10 @@ namespace MasterDetailPageNavigation.Logic
                 Byte[] receiveBytes = udpClient.Receive(ref RemoteIpEndPoint);
                 string returnData = Encoding.ASCII.GetString(receiveBytes);
 
-                Console.WriteLine("This is the message you received " + returnData.ToString());
+                Console.WriteLine("This is the message you received " + returnData);
                 Console.WriteLine("This message was sent from " + RemoteIpEndPoint.Address.ToString() + " on their port number " + RemoteIpEndPoint.Port.ToString());
                 udpClient.Close();
-                return returnData.ToString();
+                return returnData;
             }
             catch (Exception e)
             {

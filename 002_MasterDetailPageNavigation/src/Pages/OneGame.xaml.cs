@@ -79,7 +79,7 @@ namespace MasterDetailPageNavigation.Pages
 
 			referee_label.Text = refereeList.Count > 0 ? "Arbitri: " + string.Join(" - ", refereeList) : "";
 
-			homeLogo.Source = (ImageSource)selectedGame.hlogo;
+			homeLogo.Source = selectedGame.hlogo;
 			homeName.Text = selectedGame.hteam;
 			home_team_tap.TappedCallback = (sender, args) =>
 			{
@@ -94,7 +94,7 @@ namespace MasterDetailPageNavigation.Pages
 			if (!home_stack.GestureRecognizers.Contains(home_team_tap))
 				home_stack.GestureRecognizers.Add(home_team_tap);
 
-			awayLogo.Source = (ImageSource)selectedGame.alogo;
+			awayLogo.Source = selectedGame.alogo;
 			awayName.Text = selectedGame.ateam;
 			away_team_tap.TappedCallback = (sender, args) =>
 			{
@@ -255,7 +255,7 @@ namespace MasterDetailPageNavigation.Pages
 
 		void Handle_Scrolled(object sender, Xamarin.Forms.ScrolledEventArgs e)
 		{
-			bottomHider.IsVisible = e.ScrollY < rootScoll.ContentSize.Height - Height - 20 ? true : false;
+			bottomHider.IsVisible = e.ScrollY < rootScoll.ContentSize.Height - Height - 20;
 		}
 
 		protected override void OnDisappearing()

@@ -146,12 +146,7 @@ namespace MasterDetailPageNavigation.Pages
             spinner.IsVisible = true;
             spinner.IsRunning = true;
             rootScoll.IsVisible = false;
-            int? currr=null;
-            if (current_round != null)
-            {
-                currr = current_round.id;
-            }
-            reloadStandings(currr);
+            reloadStandings(current_round.id);
             
         }
 
