@@ -1,4 +1,4 @@
-// Stand-in for the alarm company's server: its REST api (part 003) and its UDP alarm receiver (ConectorServer).
+// Stand-in for the alarm company's server: its REST api (Servicios_Torrorix) and the UDP alarm receiver that ConectorServer sends to.
 // Usage: AlarmServer HOST HTTP_PORT UDP_PORT [DATA_FILE]   (run inside the alarm host: stubs/alarm-host.sh)
 using System.Net;
 using System.Net.Sockets;

@@ -127,7 +127,7 @@ JsonArray Standings(int lid, int r)
 		int w = mine.Count(x => x > 0), l = mine.Count - w;
 		return (t, w, l, pts: 2 * w + l, diff: mine.Sum());
 	}).OrderByDescending(x => x.pts).ThenByDescending(x => x.diff).ToList();
-	return Arr(table.Select((x, i) => (JsonNode)new JsonObject
+	return Arr(table.Select((x, i) => new JsonObject
 	{
 		["id"] = r * 100 + I(x.t["id"]), ["current"] = r == current[lid] ? 1 : 0, ["round_id"] = r, ["team_id"] = I(x.t["id"]), ["tname"] = S(x.t["name"]),
 		["position_string"] = (i + 1).ToString(), ["point_string"] = x.pts.ToString(), ["winloss_string"] = x.w + "-" + x.l,
@@ -143,7 +143,7 @@ JsonArray Tops(IEnumerable<JsonObject> fin, JsonObject? round, bool full)
 	return Arr(types.SelectMany((type, k) => lines
 		.Select(x => (p: x.Key, v: round != null ? x.Sum(y => y.b![k]) : x.Average(y => y.b![k])))
 		.OrderByDescending(x => x.v).ThenBy(x => S(x.p["name"])).Take(full ? lines.Count : 3)
-		.Select((x, i) => (JsonNode)new JsonObject
+		.Select((x, i) => new JsonObject
 		{
 			["id"] = ++n, ["type"] = type, ["rank"] = i + 1, ["val"] = x.v.ToString(round != null ? "0" : "0.0", inv),
 			["name"] = S(x.p["name"]), ["player_id"] = S(x.p["id"]), ["team_id"] = I(x.p["team_id"]), ["key"] = S(teams[I(x.p["team_id"])]["key"]),
@@ -205,7 +205,7 @@ JsonNode? Answer(string? f, Func<string, string?> P)
 			var r = rounds.GetValueOrDefault(P("round") != null ? N("round") : current.GetValueOrDefault(lid));
 			return r == null || I(r["lid"]) != lid ? [] : Tops(Finished(lid).Where(g => I(g["r"]) == I(r["id"])), r, P("full") == "1");
 		case "GetRounds":
-			return Arr(rounds.Values.Where(r => I(r["lid"]) == lid).Select(r => (JsonNode)new JsonObject
+			return Arr(rounds.Values.Where(r => I(r["lid"]) == lid).Select(r => new JsonObject
 				{ ["id"] = I(r["id"]), ["round"] = I(r["round"]), ["phase"] = I(r["phase"]), ["name"] = S(r["name"]), ["date"] = Day(roundDate[I(r["id"])]) }));
 		case "GetPlayers": return Arr(players.Where(p => I(p["team_id"]) == N("team_id")).Select(Player));
 		case "GetPlayer":
@@ -216,7 +216,7 @@ JsonNode? Answer(string? f, Func<string, string?> P)
 		case "GetVideos":
 			var videos = L("videos");
 			if (P("team_id") == null) return Arr(videos.Select(v => v.DeepClone()));
-			return Arr(videos.Where(v => I(v["team_id"]) == N("team_id")).Select(v => (JsonNode)new JsonObject
+			return Arr(videos.Where(v => I(v["team_id"]) == N("team_id")).Select(v => new JsonObject
 				{ ["type"] = 2, ["id"] = I(v["id"]), ["thumb"] = S(v["image"]), ["big"] = "https://www.dailymotion.com/video/" + v["video"], ["title"] = S(v["title"]), ["team_id"] = I(v["team_id"]) }));
 		case "FinalEight": return Arr(games.Where(g => g["f8"] != null).OrderBy(GDate).Select(Game));
 		case "FinalEightPartners": return D["partners"]!.DeepClone();

@@ -82,8 +82,7 @@ namespace Xamarin.Forms
 		{
 			bindings.RemoveAll(b => b.Key == propertyName);
 			bindings.Add(new KeyValuePair<string, Binding>(propertyName, binding));
-			var ctx = BindingContext;
-			if (watched == null && ctx is INotifyPropertyChanged n) { watched = n; n.PropertyChanged += ContextPropertyChanged; }
+			if (watched == null && BindingContext is INotifyPropertyChanged n) { watched = n; n.PropertyChanged += ContextPropertyChanged; }
 			Apply(propertyName, binding);
 		}
 
