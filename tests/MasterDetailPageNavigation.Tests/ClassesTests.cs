@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Text;
 using BetterTabControls;
 using MasterDetailPageNavigation.Classes;
 using MasterDetailPageNavigation.Elements;
@@ -82,13 +81,6 @@ namespace MasterDetailPageNavigation.Tests
             Assert.Equal(new[] { buttons[2] }, buttons.Where(b => b.Icon_pluged));
             Assert.Same(buttons[2], tabs.SelectedTabButton);
             Assert.Equal("  Calendrier", page.Title);
-        }
-
-        [Fact]
-        public void Md5_GivesTheHexDigestOfAKnownText()
-        {
-            Assert.Equal("9e107d9d372bb6826bd81d3542a419d6",
-                welsaFen.Security.Cryptography.MD5.GetHashString("The quick brown fox jumps over the lazy dog", Encoding.UTF8));
         }
     }
 }

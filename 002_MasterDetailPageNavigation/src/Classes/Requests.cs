@@ -4,7 +4,7 @@ using Plugin.FirebasePushNotification;
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
-using welsaFen.Security.Cryptography;
+using System.Security.Cryptography;
 using Xamarin.Forms;
 using System.Collections.Generic;
 
@@ -28,7 +28,7 @@ namespace MasterDetailPageNavigation
                     {
                         device = "qwerasdf";
                     }
-                    string validation = MD5.GetHashString(device.Substring(device.Length - 5, 5) + sk, System.Text.Encoding.UTF8);
+                    string validation = BitConverter.ToString(MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(device.Substring(device.Length - 5, 5) + sk))).Replace("-", "").ToLower();
                     vald = "&device=" + device + "&validation=" + validation;
                 }
                 return vald;

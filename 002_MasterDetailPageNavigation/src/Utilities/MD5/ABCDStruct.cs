@@ -1,4 +1,4 @@
-namespace welsaFen.Security.Cryptography
+namespace System.Security.Cryptography
 {
     internal struct ABCDStruct
     {
