@@ -116,7 +116,8 @@ namespace Xamarin.Forms
 			return true;
 		}
 
-		// Waits until the main loop and the thread pool have been idle for quietMs (the app has done what a command started).
+		// Waits until the main loop and the thread pool have been idle for quietMs (the app has done what a command started);
+		// a delay the app awaits (Task.Delay) is no work it can see, so only such delays shorter than quietMs are waited for.
 		public static bool Settle(int quietMs = 500, int timeoutMs = 20000)
 		{
 			var start = Environment.TickCount;
@@ -135,6 +136,7 @@ namespace Xamarin.Forms
 		}
 
 		static bool console;
+		const int ConsoleQuietMs = 1000; // longer than the app's longest own delay (Standings waits 500 ms before it fills its list)
 
 		// The app's HTTP requests still waiting for their answer are work of the app's too.
 		class HttpRequests : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
@@ -392,7 +394,7 @@ namespace Xamarin.Forms
 		public static void RunConsole(TextReader input)
 		{
 			console = true;
-			Settle();
+			Settle(ConsoleQuietMs);
 			Console.WriteLine(Screen());
 			string line;
 			while ((line = input.ReadLine()) != null)
@@ -402,7 +404,7 @@ namespace Xamarin.Forms
 				if (line == "quit") break;
 				try { Command(line); }
 				catch (Exception e) { Console.WriteLine("error: " + e.Message); }
-				Settle();
+				Settle(ConsoleQuietMs);
 				Console.WriteLine("----");
 				Console.WriteLine(Screen());
 			}
