@@ -216,6 +216,7 @@ namespace MasterDetailPageNavigation
             }
             catch (Exception)
             {                
+                DisplayAlert("Error", "Ocurrió un error realizando la llamada.", "OK");
             }
         }
 

@@ -89,10 +89,10 @@ namespace MasterDetailPageNavigation
                                 OneNews on = (OneNews)mp.rootNavigationPage.CurrentPage;
                                 if (on.news != null)
                                 {
-                                    socialurl += on.news.title;
+                                    socialurl += Uri.EscapeDataString(on.news.title);
                                     socialurl += "&url=";
-                                    socialurl += on.news.url;
-                                    socialurl += "&hashtags=welvolia"; socialurl += "&hashtags=WelvoLiaA";
+                                    socialurl += Uri.EscapeDataString(on.news.url);
+                                    socialurl += "&hashtags=welvolia,WelvoLiaA";
 
                                 }
                                 else {
@@ -109,7 +109,7 @@ namespace MasterDetailPageNavigation
                                 OneNews on = (OneNews)mp.rootNavigationPage.CurrentPage;
                                 if (on.news != null)
                                 {
-                                    socialurl += on.news.url;
+                                    socialurl += Uri.EscapeDataString(on.news.url);
                                 }
                                 else
                                 {

@@ -24,7 +24,7 @@ namespace MasterDetailPageNavigation
 			// Set the header icon
 			if (Device.OS != TargetPlatform.iOS) {
 				
-				var headerIconShortPath = Device.OnPlatform<string> ("", "", "Assets");
+				var headerIconShortPath = Device.OnPlatform<string> ("", "", "Assets/");
 				var headerIconPath = string.Format ("{0}{1}", headerIconShortPath, "icon.png");
 				Icon = headerIconPath;
 

@@ -39,7 +39,7 @@ app.MapGet("/api/RegistroAlarmas", (string codigoEmpresa, string cuenta, string 
         return Results.Ok(c.Registros.ToList());
 });
 
-// "$B,CUENTA,ack,hh:mm,01,CUENTA181EVENTO00USUARIO,8,0,0,CLAVE,10,4_4.3,$E" -> the alarm named after the account's button EVENTO.
+// "$B,CUENTA,ack,HH:mm,01,CUENTA181EVENTO00USUARIO,8,0,0,CLAVE,10,4_4.3,$E" -> the alarm named after the account's button EVENTO.
 string Receive(string message)
 {
     var f = message.Split(',');

@@ -87,8 +87,8 @@ namespace MasterDetailPageNavigation.Tests
             LeagueAppFixture.Do("tap share.png");
             LeagueAppFixture.Do("Twitter");
             Assert.Equal(new[] {
-                "https://www.facebook.com/sharer/sharer.php?u=http://www.league.example/news/6",
-                "https://twitter.com/share?text=Retour sur la journée&url=http://www.league.example/news/6&hashtags=welvolia&hashtags=WelvoLiaA" },
+                "https://www.facebook.com/sharer/sharer.php?u=http%3A%2F%2Fwww.league.example%2Fnews%2F6",
+                "https://twitter.com/share?text=Retour sur la journée&url=http%3A%2F%2Fwww.league.example%2Fnews%2F6&hashtags=welvolia,WelvoLiaA" },
                 Forms.OpenedUris);
         }
 

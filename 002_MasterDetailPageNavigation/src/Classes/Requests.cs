@@ -509,6 +509,8 @@ namespace MasterDetailPageNavigation
                     }
                     else if (team != null && App.teams.ContainsKey(team_id))
                     {
+                        team.league_id = App.selectedLeague.id;
+                        team.league_name = App.selectedLeague.name;
                         App.teams[team_id] = team;
                     }
 

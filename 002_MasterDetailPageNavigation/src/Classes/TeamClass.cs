@@ -52,7 +52,10 @@ namespace MasterDetailPageNavigation.Classes
         public TeamClass(int _id, string _lid, string _year, string _name, string _sname, string _logo)
         {
             id = _id;
+            lid = System.Convert.ToInt32(_lid);
+            year = _year;
             name = _name;
+            sname = _sname;
         }
 
     }

@@ -33,7 +33,7 @@ namespace MasterDetailPageNavigation.Logic
         {
             try
             {
-                string Time=DateTime.Now.ToString("hh:mm");
+                string Time=DateTime.Now.ToString("HH:mm");
 
                 string mensaje = "$B" + "," + Cuenta + ","+ "ack" +","+Time+ "," + "01" + "," + Cuenta +
                     "181" + Evento +"00"+ Usuario+"," + "8" + "," + "0" + "," + "0" + "," 

@@ -16,7 +16,7 @@ namespace MasterDetailPageNavigation.Pages
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FinalEight : CarouselPage, IPage
     {
-        public static TapGestureRecognizer viva_tap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
+        public TapGestureRecognizer viva_tap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
 
         string _programImage = "http://web.sportleague.example/image/f8.png";
         List<List<string>> biglietti = new List<List<string>>();

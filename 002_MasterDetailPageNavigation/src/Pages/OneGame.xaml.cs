@@ -56,7 +56,12 @@ namespace MasterDetailPageNavigation.Pages
 			}
 
 			if (selectedGame == null)
+			{
+				spinner.IsVisible = false;
+				spinner.IsRunning = false;
+				IsBusy = false;
 				return;
+			}
 
 			pager.setCurrentText(selectedGame.champion + " - " + selectedGame.round_name);
 

@@ -77,7 +77,7 @@ namespace MasterDetailPageNavigation.Pages
                     {
                         var url = "https://www.facebook.com/sharer/sharer.php?u=";
                         if (this.news == null) return true;
-                        url += this.news.url;
+                        url += Uri.EscapeDataString(this.news.url);
 
                         Device.OpenUri(new System.Uri(url));
                     }

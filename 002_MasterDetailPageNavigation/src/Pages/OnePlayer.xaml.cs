@@ -45,6 +45,8 @@ namespace MasterDetailPageNavigation.Pages
 
 			if (SelectedPlayer == null)
 			{
+				spinner.IsVisible = false;
+				spinner.IsRunning = false;
 				return;
 			}
 
@@ -93,11 +95,11 @@ namespace MasterDetailPageNavigation.Pages
 			spinner.IsRunning = false;
 		}
 
-		public void Reload()
+		public async void Reload()
 		{
 			this.IsBusy = true;
 
-			reloadPlayer(selectedPlayer_id);
+			await reloadPlayer(selectedPlayer_id);
 
 			this.IsBusy = false;
 		}

@@ -63,7 +63,11 @@ namespace MasterDetailPageNavigation.Pages
             main_pager.setRightVisible(false);
 
             if (selectedTeam == null)
+            {
+                spinner.IsVisible = false;
+                spinner.IsRunning = false;
                 return;
+            }
 
             await Requests.GetNews(null, null, null, selectedTeam.key);
 
@@ -152,14 +156,14 @@ namespace MasterDetailPageNavigation.Pages
         {
         }
 
-        public void Reload()
+        public async void Reload()
         {
             this.IsBusy = true;
             this.spinner.IsVisible = true;
             this.spinner.IsRunning = true;
 
             this.rootScoll.IsVisible = false;
-            reloadTeam(selectedTeam_id);
+            await reloadTeam(selectedTeam_id);
 
             this.IsBusy = false;
         }

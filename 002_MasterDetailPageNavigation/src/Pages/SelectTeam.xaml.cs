@@ -204,7 +204,8 @@ namespace MasterDetailPageNavigation.Pages
 
                                      }
                                  };
-                skipSelectBtn.GestureRecognizers.Add(ger);
+                if (!skipSelectBtn.GestureRecognizers.Contains(ger))
+                    skipSelectBtn.GestureRecognizers.Add(ger);
                 skipSelectBtn.IsVisible = true;
             }
             else

@@ -35,7 +35,7 @@ namespace MasterDetailPageNavigation.Pages {
 
                 try{
 					string jsonData = JsonConvert.SerializeObject(_favorite_team);
-					FileSystem.Current.LocalStorage.CreateFileAsync(DataFilename, CreationCollisionOption.OpenIfExists).Result.WriteAllTextAsync(jsonData);
+					FileSystem.Current.LocalStorage.CreateFileAsync(DataFilename, CreationCollisionOption.OpenIfExists).Result.WriteAllTextAsync(jsonData).Wait();
 				} catch(Exception e){
 
 				}
